@@ -1,0 +1,11 @@
+namespace platformerPeli;
+
+public static class Program
+{
+    [STAThread]
+    private static void Main()
+    {
+        using var game = new platformerPeli();
+        game.Run();
+    }
+}
