@@ -58,7 +58,7 @@ public class platformerPeli : PhysicsGame
         "jump008"
     });
 
-    double jumpcount = 0;
+    double jumpcount = 0, jumpcount2 = 0;
 
     PlatformCharacter pelaaja;
     PlatformCharacter pelaaja2;
@@ -140,11 +140,11 @@ public class platformerPeli : PhysicsGame
 
     private void LisaaNappaimet()
     {
-        Keyboard.Listen(Key.W, ButtonState.Pressed, () => Hyppaa(pelaaja, hyppyNopeus), "Pelaaja 1: Hyppää");
+        Keyboard.Listen(Key.W, ButtonState.Pressed, () => Hyppaa(pelaaja, hyppyNopeus, ref jumpcount), "Pelaaja 1: Hyppää");
         Keyboard.Listen(Key.A, ButtonState.Down, () => Liikuta(pelaaja, -nopeus), "Pelaaja 1: Liikuta vasemmalle");
         Keyboard.Listen(Key.D, ButtonState.Down, () => Liikuta(pelaaja, nopeus), "Pelaaja 1: Liikuta oikealle");
         Keyboard.Listen(Key.E, ButtonState.Down, () => AmmuAseella(pelaaja), "Pelaaja 1: Ammu");
-        Keyboard.Listen(Key.Up, ButtonState.Pressed, () => Hyppaa(pelaaja2, hyppyNopeus), "Pelaaja 2: Hyppää");
+        Keyboard.Listen(Key.Up, ButtonState.Pressed, () => Hyppaa(pelaaja2, hyppyNopeus, ref jumpcount2), "Pelaaja 2: Hyppää");
         Keyboard.Listen(Key.Left, ButtonState.Down, () => Liikuta(pelaaja2, -nopeus), "Pelaaja 2: Liikuta vasemmalle");
         Keyboard.Listen(Key.Right, ButtonState.Down, () => Liikuta(pelaaja2, nopeus), "Pelaaja 2: Liikuta oikealle");
         Keyboard.Listen(Key.L, ButtonState.Down, () => AmmuAseella(pelaaja2), "Pelaaja 2: Ammu");
@@ -157,10 +157,10 @@ public class platformerPeli : PhysicsGame
         pelaaja.Walk(nopeus);
     }
 
-    void Hyppaa(PlatformCharacter pelaaja, double hyppyNopeus)
+    void Hyppaa(PlatformCharacter pelaaja, double hyppyNopeus, ref double jumpcount)
     {
         if (pelaaja != null &&
-            (PelaajaOnMaassa(pelaaja) ||
+            (PelaajaOnMaassa(pelaaja, ref jumpcount) ||
              jumpcount < 2))
         {
             if (jumpcount == 1)
@@ -177,13 +177,14 @@ public class platformerPeli : PhysicsGame
     /**
      * Tarkistetaan onko kyseinen pelaaja maanpäällä
      */
-    bool PelaajaOnMaassa(PlatformCharacter pelaaja)
+    bool PelaajaOnMaassa(PlatformCharacter pelaaja, ref double jumpcount)
     {
         foreach (var obj in GetAllObjects())
         {
             if (obj is PhysicsObject tile)
             {
                 if (tile.Tag?.ToString() == "taso" &&
+                    Math.Abs(pelaaja.Position.X - tile.Position.X) < (pelaaja.Size.X + tile.Size.X) / 2 &&
                     pelaaja.Bottom <= tile.Top + 1 &&
                     pelaaja.Bottom >= tile.Top - 5)
                 {

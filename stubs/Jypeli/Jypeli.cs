@@ -30,7 +30,6 @@ public abstract class Game : IDisposable
 
     public virtual void Begin() { }
 
-    /// Plays the lines of standard input as the README tells.
     public void Run()
     {
         Current = this;
@@ -220,7 +219,6 @@ public class TileMap
     }
 }
 
-// What needs a renderer or a sound device is kept as plain values and empty methods.
 public class Image { }
 
 public enum Color { Red, White }

@@ -36,10 +36,10 @@ public class GameTests
     [Fact]
     public void PlayersJumpTwiceInTheAirAndAgainAfterLanding()
     {
-        var blocks = Play("60", "W", "40", "W 10", "40", "W 10", "120", "W Up 40", "W 10");
+        var blocks = Play("60", "W", "40", "W 10", "47", "Up", "W 10", "120", "W Up 40", "W 10");
         Assert.True(Y(blocks[3], 0) > Y(blocks[2], 0), "second jump");
-        Assert.True(Y(blocks[5], 0) < Y(blocks[4], 0), "no third jump");
-        Assert.True(Y(blocks[7], 0) > -96 && Y(blocks[7], 1) > -96 && Y(blocks[8], 0) > Y(blocks[7], 0), "jumps after landing");
+        Assert.True(Y(blocks[6], 0) < Y(blocks[5], 0), "no third jump");
+        Assert.True(Y(blocks[8], 0) > -96 && Y(blocks[8], 1) > -96 && Y(blocks[9], 0) > Y(blocks[8], 0), "jumps after landing");
     }
 
     [Fact]
