@@ -214,13 +214,13 @@ public class platformerPeli : PhysicsGame
 
     private void AmmusOsui(PhysicsObject ammus, PhysicsObject target)
     {
-        if (target == pelaaja2)
+        if (target == pelaaja2 && !pelaaja.IsDestroyed)
         {
             pelaaja2.Destroy(); // hävittää avatar kuvan pelaaja2 kohdalta
             ShowEndMenu("Congratulations Player 1! You win!");
         }
 
-        else if (target == pelaaja)
+        else if (target == pelaaja && !pelaaja2.IsDestroyed)
         {
             pelaaja.Destroy();
             ShowEndMenu("Congratulations Player 2! You win!");

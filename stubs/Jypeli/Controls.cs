@@ -12,7 +12,6 @@ public class Keyboard
     public void Listen(Key key, ButtonState state, Action handler, string helpText) => Listeners.Add((key, state, handler));
 }
 
-/// The phone's back button stands in as the key Back.
 public class PhoneBackButton(Keyboard keyboard)
 {
     public void Listen(Action handler, string helpText) => keyboard.Listen(Key.Back, ButtonState.Pressed, handler, helpText);

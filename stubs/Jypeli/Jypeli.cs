@@ -128,7 +128,7 @@ public record struct Vector(double X, double Y)
 public class GameObject
 {
     internal double AddedAt;
-    internal bool IsDestroyed;
+    public bool IsDestroyed;
 
     public Vector Position { get; set; }
     public Vector Size { get; set; }

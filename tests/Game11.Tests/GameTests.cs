@@ -57,7 +57,7 @@ public class GameTests
         var won = "PlatformCharacter (-200, -96)\nLabel \"Congratulations Player 1! You win!\"\nPushButton \"Play Again\"\nPushButton \"Exit Game\"";
         Assert.Equal(won, blocks[3]);
         Assert.Equal(won, blocks[4]);
-        Assert.Contains("Congratulations Player 2! You win!", Play("60", "Left", "L 60")[2]);
+        Assert.EndsWith("Player 2! You win!\"\nPushButton \"Play Again\"\nPushButton \"Exit Game\"", Play("60", "Left", "Up 74", "E L", "40")[4]);
     }
 
     [Fact]
